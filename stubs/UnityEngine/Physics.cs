@@ -69,7 +69,7 @@ namespace UnityEngine {
 				foreach (Collider trigger in triggers) {
 					if (!trigger.Contains (body.transform.position))
 						body.inside.Remove (trigger);
-					else if (body && trigger && body.inside.Add (trigger))
+					else if (body.inside.Add (trigger))
 						foreach (MonoBehaviour b in body.gameObject.components.OfType<MonoBehaviour> ().ToArray ())
 							Engine.Send (b, "OnTriggerEnter", trigger);
 				}
