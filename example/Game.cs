@@ -48,10 +48,12 @@ public static class Game {
 			string line = g.name + " " + g.transform.position;
 			if (g.transform.parent != null)
 				line += " in " + g.transform.parent.gameObject.name;
-			if (g.GetComponent<Text> ())
-				line += string.Format (" text \"{0}\" alpha {1:F2}", g.GetComponent<Text> ().text, g.GetComponent<Text> ().alpha);
-			if (g.GetComponent<RawImage> ())
-				line += string.Format (" alpha {0:F2}", g.GetComponent<RawImage> ().alpha);
+			Text text = g.GetComponent<Text> ();
+			if (text)
+				line += string.Format (" text \"{0}\" alpha {1:F2}", text.text, text.alpha);
+			RawImage image = g.GetComponent<RawImage> ();
+			if (image)
+				line += string.Format (" alpha {0:F2}", image.alpha);
 			Camera cam = g.GetComponent<Camera> ();
 			if (cam)
 				line += cam.orthographic ? " orthographic size " + cam.orthographicSize : " field of view " + cam.fieldOfView;
