@@ -98,16 +98,20 @@ namespace UnityEngine {
 			return Euler (new Vector3 ((float)(pitch * 180.0 / Math.PI), (float)(yaw * 180.0 / Math.PI), 0f));
 		}
 
+		static float Dot (Quaternion a, Quaternion b) {
+			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+		}
+
 		public static float Angle (Quaternion a, Quaternion b) {
-			float dot = Math.Min (Math.Abs (a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w), 1f);
+			float dot = Math.Min (Math.Abs (Dot (a, b)), 1f);
 			return (float)(2.0 * Math.Acos (dot) * 180.0 / Math.PI);
 		}
 
 		public static Quaternion Lerp (Quaternion a, Quaternion b, float t) {
 			t = Math.Clamp (t, 0f, 1f);
-			float sign = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w < 0f ? -1f : 1f;
+			float sign = Dot (a, b) < 0f ? -1f : 1f;
 			Quaternion q = new Quaternion (a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t, a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t);
-			float length = (float)Math.Sqrt (q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
+			float length = (float)Math.Sqrt (Dot (q, q));
 			return new Quaternion (q.x / length, q.y / length, q.z / length, q.w / length);
 		}
 	}
