@@ -237,11 +237,6 @@ public class KartControl : MonoBehaviour {
 
 	private void Accelerate () {
 //		Move forwards in direction object is facing
-		Vector3 dir = rb.velocity.normalized;
-		// normalized gives a zero vector when standing still, so it falls back to the facing
-		// direction.
-		if (dir.magnitude < 1f)
-			dir = transform.forward;
 		// Thrust fades toward maxSpeed: with grip 0.1 and maxSpeed 20, a kart at 10 gets dif 1,
 		// and at 20 or more none.
 		float dif = grip * (maxSpeed - rb.velocity.magnitude);
