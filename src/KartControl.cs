@@ -36,7 +36,7 @@ public class KartControl : MonoBehaviour {
 	private float lastLap;
 	private float[] lapTimes;
 	private bool ready;
-	private float steeringCheck;
+	private float steeringAngle;
 	private bool turned;
 	private CameraControl cam;
 	private Rigidbody rb;
@@ -77,13 +77,13 @@ public class KartControl : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Steering wheel rotation is undone first and reapplied at the end, so steeringCheck stays an
+	/// Steering wheel rotation is undone first and reapplied at the end, so steeringAngle stays an
 	/// absolute angle rather than accumulating.
 	/// </summary>
 	private void FixedUpdate(){
 //		only update once race is started
 		if (trackController.raceStarted ()) {
-			steering.Rotate (Vector3.up * -steeringCheck, Space.Self);
+			steering.Rotate (Vector3.up * -steeringAngle, Space.Self);
 			turned = false;
 			if (!AI) {
 				RaceUpdate ();
@@ -91,9 +91,9 @@ public class KartControl : MonoBehaviour {
 				AIRaceUpdate ();
 			}
 			if (!turned) {
-				steeringCheck = Mathf.Lerp(steeringCheck, 0f, Time.fixedDeltaTime * 3f);
+				steeringAngle = Mathf.Lerp(steeringAngle, 0f, Time.fixedDeltaTime * 3f);
 			}
-			steering.Rotate (Vector3.up * steeringCheck, Space.Self);
+			steering.Rotate (Vector3.up * steeringAngle, Space.Self);
 		}
 //		update model parts
 		int rotDegrees = (int)Mathf.Ceil(rb.velocity.magnitude * 20f * Time.fixedDeltaTime);
@@ -230,7 +230,7 @@ public class KartControl : MonoBehaviour {
 		//		Rotation amount is based on Time, so runs at the same speed on all machines
 		transform.Rotate (0, degreesToTurn, 0);
 		if (steering) {
-			steeringCheck = Mathf.Lerp (steeringCheck, turnDirection * 80, Time.fixedDeltaTime * 3f);
+			steeringAngle = Mathf.Lerp (steeringAngle, turnDirection * 80, Time.fixedDeltaTime * 3f);
 			turned = true;
 		}
 	}
