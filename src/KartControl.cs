@@ -101,11 +101,11 @@ public class KartControl : MonoBehaviour {
 		wheel2.Rotate (0f,0f, rotDegrees*2, Space.Self);
 		wheel3.Rotate (0f,0f, -rotDegrees, Space.Self);
 		wheel4.Rotate (0f,0f, rotDegrees, Space.Self);
-		Vector3 AIHelmet = AITargetPoint;
+		Vector3 helmetTarget = AITargetPoint;
 		if (helmet) {
 //			make the head look forward mostly
-			AIHelmet.y = helmet.position.y;
-			Quaternion lookRot = Quaternion.LookRotation(AIHelmet - transform.position);
+			helmetTarget.y = helmet.position.y;
+			Quaternion lookRot = Quaternion.LookRotation(helmetTarget - transform.position);
 			// Once the head is turned more than 80 degrees from the body it is pulled back toward
 			// facing forward.
 			if (Quaternion.Angle(helmet.rotation, transform.rotation) > 80f)
