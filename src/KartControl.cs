@@ -269,9 +269,9 @@ public class KartControl : MonoBehaviour {
 			temp = Instantiate (dust, wheel3.transform.position + new Vector3(0,-0.2f,0), transform.rotation) as GameObject;
 		else
 			temp = Instantiate (dust, wheel4.transform.position + new Vector3(0,-0.2f,0), transform.rotation) as GameObject;
-		float random = Random.Range(0.1f, 0.6f);
+		float scale = Random.Range(0.1f, 0.6f);
 		temp.transform.Rotate (0f,Random.Range(-30f, 30f), 0f);
-		temp.transform.localScale = new Vector3 (random, random, random);
+		temp.transform.localScale = new Vector3 (scale, scale, scale);
 		
 		dusts.Add (temp.transform);
 	}
