@@ -72,7 +72,7 @@ public class TrackControl : MonoBehaviour {
 					int secs = (int)winTime % 60;
 					// Hundredths: 83.456 seconds shows as 01:23:45.
 					int msecs = (int)(winTime * 100) % 100;
-					timeText.text = "" + DoubleZero (mins) + ":" + DoubleZero (secs) + ":" + DoubleZero (msecs) + "\n";
+					timeText.text = DoubleZero (mins) + ":" + DoubleZero (secs) + ":" + DoubleZero (msecs) + "\n";
 					for (int i = 0; i < winner.GetComponent<KartControl> ().getLapTimes ().Length; i++) {
 						float lapTime = winner.GetComponent<KartControl>().getLapTimes()[i];
 						mins = (int)lapTime / 60;
